@@ -1,0 +1,10 @@
+using System;
+using Brirerex.Util.Domain.Interfaces;
+
+namespace Brirerex.Parametros.Domain.Interfaces
+{
+    public interface IParametrosUnitOfWork : IUnitOfWork, IDisposable
+    {
+        IParametroRepository Parametros { get; }
+    }
+}
