@@ -2,7 +2,6 @@ using System.Data.Entity;
 using Brirerex.Parametros.Dal.Config;
 using Brirerex.Parametros.Domain.Entities;
 using Brirerex.Util.Dal;
-using Brirerex.Util.Domain.Entities;
 
 namespace Brirerex.Parametros.Dal
 {

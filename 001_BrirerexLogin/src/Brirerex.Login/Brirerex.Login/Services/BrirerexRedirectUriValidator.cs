@@ -6,6 +6,7 @@ using IdentityServer3.EntityFramework.Entities;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
+using Client = IdentityServer3.Core.Models.Client;
 
 namespace Brirerex.Login.Services
 

@@ -3,6 +3,7 @@ using IdentityServer3.EntityFramework.Entities;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
+using Client = IdentityServer3.EntityFramework.Entities.Client;
 
 namespace Brirerex.Login.Stores
 {

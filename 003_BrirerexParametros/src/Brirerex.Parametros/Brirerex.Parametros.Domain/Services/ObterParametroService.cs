@@ -1,4 +1,5 @@
 using Brirerex.Parametros.Domain.Entities;
+using Brirerex.Parametros.Domain.Enums;
 using Brirerex.Parametros.Domain.Interfaces;
 using Brirerex.Util.Domain.Enums;
 using Brirerex.Util.Domain.Exceptions;

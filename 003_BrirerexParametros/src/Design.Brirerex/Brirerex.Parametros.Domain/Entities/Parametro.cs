@@ -2,8 +2,6 @@ using System;
 using Brirerex.Parametros.Domain.Enums;
 using Brirerex.Parametros.Domain.ValueObjects;
 using Brirerex.Util.Domain.Enums;
-using Brirerex.Util.Domain.Validation;
-using Brirerex.Util.Domain.Extensions;
 using Newtonsoft.Json;
 
 namespace Brirerex.Parametros.Domain.Entities
@@ -11,7 +9,7 @@ namespace Brirerex.Parametros.Domain.Entities
     public class Parametro
     {
         #region Static properties
-        public static Sistema SistemaPadrao { get; set; } = Sistema.Nenhum;
+        public static Sistema SistemaPadrao { get; set; } = Sistema.NaoDefinido;
         #endregion
         #region Constructors
         public Parametro()

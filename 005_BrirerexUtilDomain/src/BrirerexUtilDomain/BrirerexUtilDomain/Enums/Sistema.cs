@@ -190,6 +190,12 @@ namespace Brirerex.Util.Domain.Enums
         [Description("Rois de Apoio")]
         RoisApoio = 060,
 
+        [Description("Integrador")]
+        Integrador = 061,
+
+        [Description("Login")]
+        Login = 062,
+
         [Description("STM")]
         STM = 999
     }

@@ -1,0 +1,18 @@
+// Stand-in for Owin's IAppBuilder and IdentityServer3's UseIdentityServer extension.
+using IdentityServer3.Core.Configuration;
+
+namespace Owin
+{
+    public interface IAppBuilder
+    {
+        IAppBuilder Use(object middleware, params object[] args);
+    }
+
+    public static class UseIdentityServerExtension
+    {
+        public static IAppBuilder UseIdentityServer(this IAppBuilder app, IdentityServerOptions options)
+        {
+            return app.Use(options);
+        }
+    }
+}
