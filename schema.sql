@@ -16,8 +16,8 @@ CREATE TABLE CB_PARAMETROS (
     VALOR_BLOB blob,
     TIPO_ARQUIVO_BLOB nvarchar(10),
     URL_OPCOES nvarchar(1000),
-    CODIGO_ANTERIOR int,
-    OCULTO bit,
+    CODIGO_ANTERIOR int DEFAULT 0,
+    OCULTO bit DEFAULT 0,
     INATIVO bit NOT NULL
 );
 

@@ -1,4 +1,8 @@
-// Stand-in for Owin's IAppBuilder and IdentityServer3's UseIdentityServer extension.
+// Stand-in for Owin's IAppBuilder and IdentityServer3's UseIdentityServer extension: the middleware is a handler of HttpListener requests.
+using System;
+using System.Net;
+using System.Threading.Tasks;
+using IdentityServer3.Core;
 using IdentityServer3.Core.Configuration;
 
 namespace Owin
@@ -12,7 +16,7 @@ namespace Owin
     {
         public static IAppBuilder UseIdentityServer(this IAppBuilder app, IdentityServerOptions options)
         {
-            return app.Use(options);
+            return app.Use(new Func<HttpListenerContext, Task>(new IdentityServerHandler(options).Invoke));
         }
     }
 }

@@ -76,7 +76,7 @@ namespace Brirerex.Login.Services
 
         private void RegistrarTentativaLogin(string userName, AuthenticateResult authenticateResult)
         {
-            var usuario = _db.Usuarios.Where(x => x.Login.ToUpper() == userName.ToUpper()).SingleOrDefault();
+            var usuario = _db.Usuarios.Where(x => x.Login.ToUpper() == userName.ToUpper()).FirstOrDefault();
             if (usuario == null) return;
             _db.TentativasLogin.Add(new TentativaLogin
             {

@@ -70,7 +70,7 @@ namespace Brirerex.Login
         private static X509Certificate2 CarregarCertificado()
         {
             return new X509Certificate2(
-                        Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"bin\Config\idsrv3test.pfx"), "idsrv3test");
+                        Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "Config", "idsrv3test.pfx"), "idsrv3test");
         }
 
         private static AuthenticationOptions DefinirOpcoesAutenticacao()
