@@ -1,12 +1,12 @@
 // Stand-in for IdentityServer3's web endpoints: each request makes the services it needs from the factory's registrations and disposes them after.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using System.Web;
 using IdentityServer3.Core.Configuration;
 using IdentityServer3.Core.Models;
 using Newtonsoft.Json;
@@ -34,8 +34,15 @@ namespace IdentityServer3.Core
 
             var request = context.Request;
             var route = request.HttpMethod + " " + request.Url.AbsolutePath;
+            var query = request.QueryString;
             try
             {
+                var origin = request.Headers["Origin"];
+                if (origin != null && await Create(_options.Factory.CorsPolicyService).IsOriginAllowedAsync(origin))
+                {
+                    context.Response.AddHeader("Access-Control-Allow-Origin", origin);
+                }
+
                 if (route == "GET /login")
                 {
                     await Write(context, 200, "text/html", LoginPage(null));
@@ -54,6 +61,47 @@ namespace IdentityServer3.Core
                     var profile = new ProfileDataRequestContext { Subject = login.AuthenticateResult.User, AllClaimsRequested = true };
                     await userService.GetProfileDataAsync(profile);
                     await WriteJson(context, 200, profile.IssuedClaims.Select(c => new { type = c.Type, value = c.Value }));
+                }
+                else if (route == "GET /connect/authorize")
+                {
+                    var client = await Create(_options.Factory.ClientStore).FindClientByIdAsync(query["client_id"]);
+                    if (client == null)
+                    {
+                        await Write(context, 400, "text/plain", "Unknown client: " + query["client_id"]);
+                        return;
+                    }
+                    if (!await Create(_options.Factory.RedirectUriValidator).IsRedirectUriValidAsync(query["redirect_uri"], client))
+                    {
+                        await Write(context, 400, "text/plain", "Invalid redirect_uri: " + query["redirect_uri"]);
+                        return;
+                    }
+                    var requested = (query["scope"] ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    var scopes = await Create(_options.Factory.ScopeStore).FindScopesAsync(requested);
+                    var consentRequired = client.RequireConsent;
+                    if (consentRequired && query["sub"] != null)
+                    {
+                        var consent = await Create(_options.Factory.ConsentStore).LoadAsync(query["sub"], client.ClientId);
+                        consentRequired = consent == null || requested.Except(consent.Scopes).Any();
+                    }
+                    await WriteJson(context, 200, new { client, redirect_uri = query["redirect_uri"], scopes, consent_required = consentRequired });
+                }
+                else if (route == "POST /consent")
+                {
+                    var form = await ReadForm(request);
+                    var scopes = (form["scope"] ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    await Create(_options.Factory.ConsentStore).UpdateAsync(new Consent { Subject = form["sub"], ClientId = form["client_id"], Scopes = scopes });
+                    await WriteJson(context, 200, new { sub = form["sub"], client_id = form["client_id"], scopes });
+                }
+                else if (route == "GET /connect/endsession")
+                {
+                    var client = await Create(_options.Factory.ClientStore).FindClientByIdAsync(query["client_id"]);
+                    var valid = client != null && await Create(_options.Factory.RedirectUriValidator).IsPostLogoutRedirectUriValidAsync(query["post_logout_redirect_uri"], client);
+                    await WriteJson(context, valid ? 200 : 400, new { post_logout_redirect_uri = query["post_logout_redirect_uri"], valid });
+                }
+                else if (route == "GET /.well-known/openid-configuration")
+                {
+                    var scopes = await Create(_options.Factory.ScopeStore).GetScopesAsync(true);
+                    await WriteJson(context, 200, new { scopes_supported = scopes.Select(x => x.Name) });
                 }
                 else
                 {
@@ -89,14 +137,20 @@ namespace IdentityServer3.Core
             return html.Append("</body></html>").ToString();
         }
 
-        private static string Encode(string text) => HttpUtility.HtmlEncode(text);
+        private static string Encode(string text) => WebUtility.HtmlEncode(text);
 
-        private static async Task<System.Collections.Specialized.NameValueCollection> ReadForm(HttpListenerRequest request)
+        private static async Task<NameValueCollection> ReadForm(HttpListenerRequest request)
         {
+            var form = new NameValueCollection();
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
             {
-                return HttpUtility.ParseQueryString(await reader.ReadToEndAsync());
+                foreach (var field in (await reader.ReadToEndAsync()).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var parts = field.Split(new[] { '=' }, 2);
+                    form.Add(WebUtility.UrlDecode(parts[0]), parts.Length == 2 ? WebUtility.UrlDecode(parts[1]) : "");
+                }
             }
+            return form;
         }
 
         private static Task WriteJson(HttpListenerContext context, int status, object body) => Write(context, status, "application/json", JsonConvert.SerializeObject(body));
