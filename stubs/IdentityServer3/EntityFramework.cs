@@ -142,7 +142,6 @@ namespace IdentityServer3.EntityFramework.Entities
     public class ScopeSecret
     {
         public virtual int Id { get; set; }
-        public virtual string Value { get; set; }
         [Required] public virtual Scope Scope { get; set; }
     }
 
@@ -157,10 +156,6 @@ namespace IdentityServer3.EntityFramework.Entities
     {
         [Key, Column(Order = 0)] public virtual string Key { get; set; }
         [Key, Column(Order = 1)] public virtual int TokenType { get; set; }
-        public virtual string SubjectId { get; set; }
-        public virtual string ClientId { get; set; }
-        public virtual string JsonCode { get; set; }
-        public virtual DateTime Expiry { get; set; }
     }
 }
 

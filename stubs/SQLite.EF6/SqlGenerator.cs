@@ -33,10 +33,7 @@ namespace System.Data.SQLite.EF6
             { DbExpressionKind.LessThan, " < " }, { DbExpressionKind.LessThanOrEquals, " <= " },
             { DbExpressionKind.GreaterThan, " > " }, { DbExpressionKind.GreaterThanOrEquals, " >= " },
             { DbExpressionKind.And, " AND " }, { DbExpressionKind.Or, " OR " },
-            { DbExpressionKind.Plus, " + " }, { DbExpressionKind.Minus, " - " }, { DbExpressionKind.Multiply, " * " },
-            { DbExpressionKind.Divide, " / " }, { DbExpressionKind.Modulo, " % " },
-            { DbExpressionKind.InnerJoin, " INNER JOIN " }, { DbExpressionKind.LeftOuterJoin, " LEFT OUTER JOIN " },
-            { DbExpressionKind.FullOuterJoin, " FULL OUTER JOIN " }, { DbExpressionKind.CrossJoin, " CROSS JOIN " }
+            { DbExpressionKind.InnerJoin, " INNER JOIN " }, { DbExpressionKind.LeftOuterJoin, " LEFT OUTER JOIN " }
         };
 
         private readonly DbCommand _command = new SQLiteCommand();
@@ -66,14 +63,12 @@ namespace System.Data.SQLite.EF6
                 case DbInsertCommandTree insert:
                     var table = Target(insert.Target);
                     var sets = insert.SetClauses.Cast<DbSetClause>().ToList();
-                    return "INSERT INTO " + table + (sets.Count == 0
-                        ? " DEFAULT VALUES"
-                        : " (" + string.Join(", ", sets.Select(s => Scalar(s.Property))) + ") VALUES (" + string.Join(", ", sets.Select(s => Scalar(s.Value))) + ")")
-                        + Returning(insert.Returning);
+                    return "INSERT INTO " + table + " (" + string.Join(", ", sets.Select(s => Scalar(s.Property))) + ") VALUES ("
+                        + string.Join(", ", sets.Select(s => Scalar(s.Value))) + ")" + Returning(insert.Returning);
                 case DbUpdateCommandTree update:
                     return "UPDATE " + Target(update.Target) + " SET "
                         + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(s => Scalar(s.Property) + " = " + Scalar(s.Value)))
-                        + " WHERE " + Scalar(update.Predicate) + Returning(update.Returning);
+                        + " WHERE " + Scalar(update.Predicate);
                 case DbDeleteCommandTree delete:
                     return "DELETE FROM " + Target(delete.Target) + " WHERE " + Scalar(delete.Predicate);
                 default:
@@ -103,7 +98,7 @@ namespace System.Data.SQLite.EF6
                 case DbScanExpression scan:
                     return Table(scan.Target);
                 case DbFilterExpression filter:
-                    return Select(filter.Input, "*", " WHERE ", filter.Predicate);
+                    return Filter(filter);
                 case DbSortExpression sort:
                     return Sorted(sort, "");
                 case DbLimitExpression limit:
@@ -115,8 +110,6 @@ namespace System.Data.SQLite.EF6
                     return Project(project);
                 case DbJoinExpression join:
                     return Join(new[] { join.Left, join.Right }, Operators[join.ExpressionKind], join.JoinCondition);
-                case DbCrossJoinExpression cross:
-                    return Join(cross.Inputs, Operators[cross.ExpressionKind], null);
                 case DbGroupByExpression group:
                     return GroupBy(group);
                 default:
@@ -134,12 +127,12 @@ namespace System.Data.SQLite.EF6
             return relation;
         }
 
-        private Relation Select(DbExpressionBinding input, string columns, string clause, DbExpression expression)
+        private Relation Filter(DbFilterExpression filter)
         {
-            var relation = Rel(input.Expression);
+            var relation = Rel(filter.Input.Expression);
             var alias = NewName();
-            var sql = InScope(() => Scalar(expression), (input.VariableName, new Scope { Alias = alias, Relation = relation }));
-            return new Relation { Sql = "SELECT " + columns + " FROM " + relation.From(alias) + clause + sql, Columns = relation.Columns };
+            var where = InScope(() => Scalar(filter.Predicate), (filter.Input.VariableName, new Scope { Alias = alias, Relation = relation }));
+            return new Relation { Sql = "SELECT * FROM " + relation.From(alias) + " WHERE " + where, Columns = relation.Columns };
         }
 
         private Relation Sorted(DbSortExpression sort, string suffix)
@@ -172,8 +165,7 @@ namespace System.Data.SQLite.EF6
                 from.Add(scope.Relation.From(scope.Alias));
                 columns.AddRange(scope.Relation.Columns.Select(c => new Column(Path(input.VariableName, c.Key), ColumnOf(scope, c.Value))));
             }
-            var on = condition == null ? "" : " ON " + InScope(() => Scalar(condition), bindings.ToArray());
-            return Selecting(columns, " FROM " + string.Join(joining, from) + on);
+            return Selecting(columns, " FROM " + string.Join(joining, from) + " ON " + InScope(() => Scalar(condition), bindings.ToArray()));
         }
 
         private Relation GroupBy(DbGroupByExpression group)
@@ -189,13 +181,12 @@ namespace System.Data.SQLite.EF6
                 columns.AddRange(keys.Select((k, i) => new Column(names[i].Name, k)));
                 foreach (DbFunctionAggregate aggregate in group.Aggregates)
                 {
-                    var function = aggregate.Function.Name == "BigCount" ? "COUNT" : aggregate.Function.Name.ToUpperInvariant();
-                    var sql = function + "(" + (aggregate.Distinct ? "DISTINCT " : "") + string.Join(", ", aggregate.Arguments.Select(Scalar)) + ")";
+                    var sql = aggregate.Function.Name.ToUpperInvariant() + "(" + string.Join(", ", aggregate.Arguments.Select(Scalar)) + ")";
                     columns.Add(new Column(names[columns.Count].Name, sql));
                 }
                 return "";
             }, (group.Input.VariableName, scope), (group.Input.GroupVariableName, scope));
-            return Selecting(columns, " FROM " + input.From(scope.Alias) + (keys.Count == 0 ? "" : " GROUP BY " + string.Join(", ", keys)));
+            return Selecting(columns, " FROM " + input.From(scope.Alias) + " GROUP BY " + string.Join(", ", keys));
         }
 
         private Relation Selecting(List<Column> columns, string from)
@@ -259,43 +250,16 @@ namespace System.Data.SQLite.EF6
                     return "(NOT " + Scalar(not.Argument) + ")";
                 case DbIsNullExpression isNull:
                     return "(" + Scalar(isNull.Argument) + " IS NULL)";
-                case DbArithmeticExpression arithmetic:
-                    return arithmetic.Arguments.Count == 1
-                        ? "(-" + Scalar(arithmetic.Arguments[0]) + ")"
-                        : "(" + Scalar(arithmetic.Arguments[0]) + Operators[e.ExpressionKind] + Scalar(arithmetic.Arguments[1]) + ")";
                 case DbCaseExpression @case:
                     return "(CASE" + string.Concat(@case.When.Select((w, i) => " WHEN " + Scalar(w) + " THEN " + Scalar(@case.Then[i]))) + " ELSE " + Scalar(@case.Else) + " END)";
-                case DbCastExpression cast:
-                    return Cast(Scalar(cast.Argument), ((PrimitiveType)cast.ResultType.EdmType).PrimitiveTypeKind);
-                case DbInExpression @in:
-                    return "(" + Scalar(@in.Item) + " IN (" + string.Join(", ", @in.List.Select(Scalar)) + "))";
+                case DbCastExpression cast when ((PrimitiveType)cast.ResultType.EdmType).PrimitiveTypeKind == PrimitiveTypeKind.Int32:
+                    return "CAST(" + Scalar(cast.Argument) + " AS INTEGER)";
                 case DbFunctionExpression function when function.Function.NamespaceName == "Edm" && function.Function.Name == "ToUpper":
                     return "UPPER(" + Scalar(function.Arguments[0]) + ")";
                 case DbFunctionExpression function when function.Function.NamespaceName == "Edm" && function.Function.Name == "IndexOf":
                     return "instr(" + Scalar(function.Arguments[1]) + ", " + Scalar(function.Arguments[0]) + ")";
                 default:
                     throw new NotSupportedException("SQLite provider: " + e.ExpressionKind + (e is DbFunctionExpression f ? " " + f.Function.FullName : ""));
-            }
-        }
-
-        private static string Cast(string sql, PrimitiveTypeKind kind)
-        {
-            switch (kind)
-            {
-                case PrimitiveTypeKind.Boolean:
-                case PrimitiveTypeKind.Byte:
-                case PrimitiveTypeKind.Int16:
-                case PrimitiveTypeKind.Int32:
-                case PrimitiveTypeKind.Int64:
-                    return "CAST(" + sql + " AS INTEGER)";
-                case PrimitiveTypeKind.Double:
-                    return "CAST(" + sql + " AS REAL)";
-                case PrimitiveTypeKind.Decimal:
-                    return "CAST(" + sql + " AS NUMERIC)";
-                case PrimitiveTypeKind.String:
-                    return "CAST(" + sql + " AS TEXT)";
-                default:
-                    return sql;
             }
         }
 
