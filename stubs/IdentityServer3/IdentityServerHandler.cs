@@ -75,7 +75,7 @@ namespace IdentityServer3.Core
                         await Write(context, 400, "text/plain", "Invalid redirect_uri: " + query["redirect_uri"]);
                         return;
                     }
-                    var requested = (query["scope"] ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    var requested = ScopeNames(query["scope"]);
                     var scopes = await Create(_options.Factory.ScopeStore).FindScopesAsync(requested);
                     var consentRequired = client.RequireConsent;
                     if (consentRequired && query["sub"] != null)
@@ -88,7 +88,7 @@ namespace IdentityServer3.Core
                 else if (route == "POST /consent")
                 {
                     var form = await ReadForm(request);
-                    var scopes = (form["scope"] ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    var scopes = ScopeNames(form["scope"]);
                     await Create(_options.Factory.ConsentStore).UpdateAsync(new Consent { Subject = form["sub"], ClientId = form["client_id"], Scopes = scopes });
                     await WriteJson(context, 200, new { sub = form["sub"], client_id = form["client_id"], scopes });
                 }
@@ -138,6 +138,8 @@ namespace IdentityServer3.Core
         }
 
         private static string Encode(string text) => WebUtility.HtmlEncode(text);
+
+        private static string[] ScopeNames(string scope) => (scope ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
         private static async Task<NameValueCollection> ReadForm(HttpListenerRequest request)
         {

@@ -104,8 +104,7 @@ namespace System.Data.SQLite.EF6
                 case DbLimitExpression limit:
                     var suffix = " LIMIT " + Scalar(limit.Limit);
                     if (limit.Argument is DbSortExpression sorted) return Sorted(sorted, suffix);
-                    var argument = Rel(limit.Argument);
-                    return new Relation { Sql = "SELECT * FROM " + argument.From(NewName()) + suffix, Columns = argument.Columns };
+                    return SelectAll(Rel(limit.Argument), NewName(), suffix);
                 case DbProjectExpression project:
                     return Project(project);
                 case DbJoinExpression join:
@@ -132,7 +131,7 @@ namespace System.Data.SQLite.EF6
             var relation = Rel(filter.Input.Expression);
             var alias = NewName();
             var where = InScope(() => Scalar(filter.Predicate), (filter.Input.VariableName, new Scope { Alias = alias, Relation = relation }));
-            return new Relation { Sql = "SELECT * FROM " + relation.From(alias) + " WHERE " + where, Columns = relation.Columns };
+            return SelectAll(relation, alias, " WHERE " + where);
         }
 
         private Relation Sorted(DbSortExpression sort, string suffix)
@@ -141,8 +140,11 @@ namespace System.Data.SQLite.EF6
             var alias = NewName();
             var keys = InScope(() => string.Join(", ", sort.SortOrder.Select(k => Scalar(k.Expression) + (k.Ascending ? "" : " DESC"))),
                 (sort.Input.VariableName, new Scope { Alias = alias, Relation = relation }));
-            return new Relation { Sql = "SELECT * FROM " + relation.From(alias) + " ORDER BY " + keys + suffix, Columns = relation.Columns };
+            return SelectAll(relation, alias, " ORDER BY " + keys + suffix);
         }
+
+        private static Relation SelectAll(Relation relation, string alias, string clauses)
+            => new Relation { Sql = "SELECT * FROM " + relation.From(alias) + clauses, Columns = relation.Columns };
 
         private Relation Project(DbProjectExpression project)
         {
