@@ -36,7 +36,12 @@ namespace Brirerex.Login.Host
                 while (listener.IsListening)
                 {
                     var contexto = await listener.GetContextAsync();
-                    var _ = app.Invoke(contexto);
+                    var _ = app.Invoke(contexto).ContinueWith(tarefa =>
+                    {
+                        Serilog.Log.Error(tarefa.Exception, "Falha ao atender {Url}", contexto.Request.Url);
+                        contexto.Response.StatusCode = 500;
+                        contexto.Response.Close();
+                    }, TaskContinuationOptions.OnlyOnFaulted);
                 }
             });
             return listener;

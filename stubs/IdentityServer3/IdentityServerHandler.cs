@@ -65,9 +65,9 @@ namespace IdentityServer3.Core
                 else if (route == "GET /connect/authorize")
                 {
                     var client = await Create(_options.Factory.ClientStore).FindClientByIdAsync(query["client_id"]);
-                    if (client == null)
+                    if (client == null || !client.Enabled)
                     {
-                        await Write(context, 400, "text/plain", "Unknown client: " + query["client_id"]);
+                        await Write(context, 400, "text/plain", "Unknown client or not enabled: " + query["client_id"]);
                         return;
                     }
                     if (!await Create(_options.Factory.RedirectUriValidator).IsRedirectUriValidAsync(query["redirect_uri"], client))
@@ -95,7 +95,7 @@ namespace IdentityServer3.Core
                 else if (route == "GET /connect/endsession")
                 {
                     var client = await Create(_options.Factory.ClientStore).FindClientByIdAsync(query["client_id"]);
-                    var valid = client != null && await Create(_options.Factory.RedirectUriValidator).IsPostLogoutRedirectUriValidAsync(query["post_logout_redirect_uri"], client);
+                    var valid = client != null && client.Enabled && await Create(_options.Factory.RedirectUriValidator).IsPostLogoutRedirectUriValidAsync(query["post_logout_redirect_uri"], client);
                     await WriteJson(context, valid ? 200 : 400, new { post_logout_redirect_uri = query["post_logout_redirect_uri"], valid });
                 }
                 else if (route == "GET /.well-known/openid-configuration")

@@ -70,7 +70,8 @@ namespace Brirerex.Login
         private static X509Certificate2 CarregarCertificado()
         {
             return new X509Certificate2(
-                        Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "Config", "idsrv3test.pfx"), "idsrv3test");
+                        Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "Config", ConfigurationManager.AppSettings["identityServer.certificate"]),
+                        ConfigurationManager.AppSettings["identityServer.certificatePassword"]);
         }
 
         private static AuthenticationOptions DefinirOpcoesAutenticacao()

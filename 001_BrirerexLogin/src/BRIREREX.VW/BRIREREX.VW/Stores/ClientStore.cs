@@ -69,10 +69,10 @@ namespace Brirerex.Login.Stores
             };
         }
 
-        public Task<clientModel.Client> FindClientByIdAsync(string clientId)
+        public async Task<clientModel.Client> FindClientByIdAsync(string clientId)
         {
-            var result = ObterCliente(clientId);
-            if (result.Result == null)
+            var result = await ObterCliente(clientId);
+            if (result == null)
                 IncluirClientePotencial(clientId);
 
             return result;
@@ -86,7 +86,7 @@ namespace Brirerex.Login.Stores
             {
                 ClientId = clientId,
                 ClientName = clientId,
-                Enabled = true,
+                Enabled = false,
                 AllowRememberConsent = true,
                 AllowAccessTokensViaBrowser = true,
                 Flow = clientModel.Flows.Implicit,

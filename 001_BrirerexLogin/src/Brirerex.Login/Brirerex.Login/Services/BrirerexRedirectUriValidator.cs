@@ -23,7 +23,7 @@ namespace Brirerex.Login.Services
             if (!valid.Result)
             {
                 Logger.Warn($"Post Logout Redirect Uri: {requestedUri} não encontrada para o cliente: {client.ClientId}");
-                valid = CriarPostLogoutRedirectUri(requestedUri, client.ClientId);
+                if (!client.Enabled) CriarPostLogoutRedirectUri(requestedUri, client.ClientId);
             }
             return valid;
         }
@@ -35,7 +35,7 @@ namespace Brirerex.Login.Services
             if (!valid.Result)
             {
                 Logger.Warn($"Redirect Uri: {requestedUri} não encontrada para o cliente: {client.ClientId}");
-                valid = CriarRedirectUri(requestedUri, client.ClientId);
+                if (!client.Enabled) CriarRedirectUri(requestedUri, client.ClientId);
             }
             return valid;
         }
