@@ -114,10 +114,14 @@ namespace Brirerex.Tests
         {
             var texto = Novo("limite", TipoParametro.Texto);
             texto.ValorTexto = "10";
-            Sincronizar(texto);
+            var modelo = Novo("modelo", TipoParametro.Blob);
+            modelo.Arquivo.ValorBlob = new byte[] { 1, 2 };
+            Sincronizar(texto, modelo);
 
             using (var unit = new ParametrosUnitOfWork())
             {
+                Assert.Equal("Parâmetro não encontrado.", Assert.Throws<BrirerexException>(() => new ConfigurarParametroService(unit).Executar(new Parametro("inexistente") { Tipo = TipoParametro.Texto })).Message);
+                new ConfigurarParametroService(unit).Executar(new Parametro("modelo") { Tipo = TipoParametro.Blob, Arquivo = new DadosArquivo { ValorBlob = new byte[] { 1, 2 } }, Descricao = "Modelo" });
                 var erro = Assert.Throws<BrirerexException>(() => new ConfigurarParametroService(unit).Executar(new Parametro("limite") { Tipo = TipoParametro.Texto, ValorTexto = "20" }));
                 Assert.Equal("Não é possível alterar o valor padrão do parâmetro limite sem mudar seu tipo.", erro.Message);
 
@@ -125,7 +129,8 @@ namespace Brirerex.Tests
                 unit.Complete();
             }
 
-            var limite = Todos().Single();
+            Assert.Equal("Modelo", Todos().Single(x => x.Nome == "modelo").Descricao);
+            var limite = Todos().Single(x => x.Nome == "limite");
             Assert.Equal(TipoParametro.Inteiro, limite.Tipo);
             Assert.Equal(20, limite.ValorInteiro);
             Assert.Equal("Limite", limite.Descricao);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using Brirerex.Parametros.Domain.Entities;
 using Brirerex.Parametros.Domain.Enums;
@@ -32,6 +33,7 @@ namespace Brirerex.Parametros.Domain.Services
             x.Nome == parametro.Nome &&
             x.Sistema == parametro.Sistema
             );
+            Guard.ForNull(parametroAntigo, "Parâmetro não encontrado.");
 
             var parametroNovo = ValidaParametro(parametro, parametroAntigo);
 
@@ -47,7 +49,7 @@ namespace Brirerex.Parametros.Domain.Services
                     && parametroAntigo.ValorInteiro == novoParametro.ValorInteiro
                     && parametroAntigo.ValorDecimal == novoParametro.ValorDecimal
                     && parametroAntigo.ValorBooleano == novoParametro.ValorBooleano
-                    && parametroAntigo.Arquivo.ValorBlob == novoParametro.Arquivo.ValorBlob
+                    && StructuralComparisons.StructuralEqualityComparer.Equals(parametroAntigo.Arquivo.ValorBlob, novoParametro.Arquivo.ValorBlob)
                     && parametroAntigo.Arquivo.Tipo == novoParametro.Arquivo.Tipo
                     && parametroAntigo.ValorData == novoParametro.ValorData
                     && parametroAntigo.UrlOpcoes == novoParametro.UrlOpcoes))
