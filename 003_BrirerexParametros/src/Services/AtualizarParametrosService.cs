@@ -25,11 +25,11 @@ namespace Brirerex.Parametros.Domain.Services
         {
             log.Info("Iniciando atualização de parâmetro...");
             log.Debug("Usuario: " + usuarioId);
-            log.Debug("Sistema: " + model.Sistema + " | Parâmetro: $" + model.Nome);
+            log.Debug("Sistema: " + model.Sistema + " | Parâmetro: " + model.Nome);
 
             var parametro = ObterParametro(model);
 
-            log.Debug("Tipo: " + ObterDescricaoTipoParâmetro(model) + " | Valor anterior: " + ObterValorParametro(parametro) + " | Valor atualizado: " + ObterValorParametro(model));
+            log.Debug("Tipo: " + ObterDescricaoTipoParametro(model) + " | Valor anterior: " + ObterValorParametro(parametro) + " | Valor atualizado: " + ObterValorParametro(model));
 
             if (parametro == null)
             {
@@ -72,7 +72,7 @@ namespace Brirerex.Parametros.Domain.Services
             return parametro;
         }
 
-        private string ObterDescricaoTipoParâmetro(Parametro model)
+        private string ObterDescricaoTipoParametro(Parametro model)
         {
             return Util.Enumerations.GetEnumDescription(model.Tipo);
         }

@@ -96,9 +96,9 @@ namespace Brirerex.Parametros.Domain.Services
         {
             if (parametro.Sistema == Sistema.NaoDefinido)
             {
-                var menssagem = "Sistema não informado no parâmetro: " + parametro.Nome + ". Por favor verfique.";
-                log.Error(menssagem);
-                throw new BrirerexException(menssagem);
+                var mensagem = "Sistema não informado no parâmetro: " + parametro.Nome + ". Por favor verfique.";
+                log.Error(mensagem);
+                throw new BrirerexException(mensagem);
             }
 
             string msgTipoIncorreto = "Não foi possivel incluir o parâmetro, por divergencia no tipo.";

@@ -135,9 +135,7 @@ namespace Brirerex.Parametros.Domain.Services
 
         public IEnumerable<Parametro> Executar(Sistema sistema)
         {
-            var parametros = _unit.Parametros.Find(x => x.Sistema == sistema);
-
-            return parametros;
+            return _unit.Parametros.Find(x => x.Sistema == sistema);
         }
 
         public Dictionary<string, object> Grupo(Sistema sistema, string grupo)

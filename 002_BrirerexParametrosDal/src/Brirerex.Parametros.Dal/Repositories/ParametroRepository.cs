@@ -19,7 +19,7 @@ namespace Brirerex.Parametros.Dal.Repositories
 
         public List<Parametro> ObterParametrosLista(List<string> nomes, Sistema sistema)
         {
-            return _context.Parametros.Select(pw => pw)
+            return _context.Parametros
                 .Where(x => nomes.Contains(x.Nome) && x.Sistema == sistema).ToList();
         }
 
