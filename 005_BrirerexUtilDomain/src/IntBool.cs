@@ -7,21 +7,21 @@ namespace Brirerex.Util.Domain
 
         public int? Valor { get; set; }
 
-        public static implicit operator bool(IntBool sb)
+        public static implicit operator bool(IntBool ib)
         {
-            return sb.Valor == True;
+            return ib.Valor == True;
         }
 
-        public static implicit operator int(IntBool sb)
+        public static implicit operator int(IntBool ib)
         {
-            return sb.Valor.Value;
+            return ib.Valor.Value;
         }
 
         public static implicit operator IntBool(int? valor)
         {
             if (valor == null)
             {
-                return new IntBool() { Valor = 0 };
+                return new IntBool { Valor = False };
             }
             return new IntBool { Valor = valor.Value };
         }

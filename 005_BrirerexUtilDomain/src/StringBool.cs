@@ -9,7 +9,7 @@ namespace Brirerex.Util.Domain
 
         public static implicit operator bool(StringBool sb)
         {
-            return sb.Valor == "S";
+            return sb.Valor == True;
         }
 
         public static implicit operator string(StringBool sb)
@@ -24,7 +24,7 @@ namespace Brirerex.Util.Domain
 
         public static implicit operator StringBool(bool valor)
         {
-            return new StringBool { Valor = valor ? "S" : "N" };
+            return new StringBool { Valor = valor ? True : False };
         }
 
         public override string ToString()
@@ -34,7 +34,7 @@ namespace Brirerex.Util.Domain
 
         public bool ToBoolean()
         {
-            return Valor == "S";
+            return Valor == True;
         }
     }
 }
