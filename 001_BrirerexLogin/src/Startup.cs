@@ -17,7 +17,7 @@ namespace Brirerex.Login
     {
         public void Configuration(IAppBuilder app)
         {
-            Log.Logger = new Serilog.LoggerConfiguration()
+            Log.Logger = new LoggerConfiguration()
             .MinimumLevel.Debug()
             .WriteTo.Trace(outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] {Message}{NewLine}{Exception}")
         .CreateLogger();

@@ -13,7 +13,7 @@ namespace Brirerex.Login.Services
 {
     public class BrirerexRedirectUriValidator : DefaultRedirectUriValidator
     {
-        private static readonly ILog Logger = LogProvider.For<BrirerexUserService>();
+        private static readonly ILog Logger = LogProvider.For<BrirerexRedirectUriValidator>();
 
         public override Task<bool> IsPostLogoutRedirectUriValidAsync(string requestedUri, Client client)
         {

@@ -141,7 +141,7 @@ namespace Brirerex.Login.Services
 			}
 
             context.IssuedClaims = claims;
-            return System.Threading.Tasks.Task.FromResult(0);
+            return Task.FromResult(0);
         }
 
         private List<Claim> ObterClaimsOpenId(Usuario usuario)

@@ -57,7 +57,7 @@ namespace Brirerex.Login.Stores
                 LogoUri = client.LogoUri,
                 LogoutSessionRequired = client.LogoutSessionRequired,
                 LogoutUri = client.LogoutUri,
-                PostLogoutRedirectUris = ConversorCliente.PostLogoutRedirectUris(client),
+                PostLogoutRedirectUris = ConversorCliente.ObterPostLogoutRedirectUris(client),
                 PrefixClientClaims = client.PrefixClientClaims,
                 RedirectUris = ConversorCliente.ObterRedirectUris(client),
                 RefreshTokenExpiration = client.RefreshTokenExpiration,
@@ -107,7 +107,7 @@ namespace Brirerex.Login.Stores
             }
             catch (Exception e)
             {
-                Logger.ErrorException($"Não foi possível incluir cliente potencial.", e);
+                Logger.ErrorException("Não foi possível incluir cliente potencial.", e);
             }
         }
     }

@@ -46,7 +46,7 @@ namespace Brirerex.Login.Stores
             return client.IdentityProviderRestrictions.Select(x => x.Provider).ToList();
         }
 
-        internal static List<string> PostLogoutRedirectUris(Client client)
+        internal static List<string> ObterPostLogoutRedirectUris(Client client)
         {
             return client.PostLogoutRedirectUris.Select(x => x.Uri).ToList();
         }
